@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CameraMovement : MonoBehaviour
+{
+    private void Update()
+    {
+    }
+}
