@@ -98,6 +98,7 @@ public class GameManager : Photon.PunBehaviour
         Player lastAlive = null;
         foreach (var p in players)
         {
+            p.photonView.RPC("SetHitPoint", PhotonTargets.All, p.hitPoint);
             if (p.hitPoint > 0)
             {
                 lastAlive = p;
@@ -264,8 +265,8 @@ public class GameManager : Photon.PunBehaviour
 
                 gridGO.player = currPlayer;
 
-                photonView.RPC("SetGridPlayer", PhotonTargets.All, tilePos, currPlayer.photonView.viewID);
                 photonView.RPC("SetGridPlayer", PhotonTargets.All, currPlayer.transform.position, null);
+                photonView.RPC("SetGridPlayer", PhotonTargets.All, tilePos, currPlayer.photonView.viewID);
             }
         }
         else if (action == "MeleeAttack")
@@ -532,6 +533,7 @@ public class GameManager : Photon.PunBehaviour
 
                 photonView.RPC("ReceiveSelectedTile", PhotonTargets.MasterClient, LocalPlayer.photonView.viewID, pos);
                 isChoosingTile = false;
+                selectedGridGO = null;
             }
         }
     }
@@ -770,6 +772,7 @@ public class GameManager : Photon.PunBehaviour
                     p.skills.increases[0] = attack;
                     p.skills.increases[2] = regen;
                     p.skills.increases[3] = health;
+                    p.hitPoint = health;
                     Debug.Log("setting chartex: " + charIndex);
                 }
             }
