@@ -38,11 +38,11 @@ public static class Program
             camera.orthographicSize = 10;
             camera.gameObject.AddComponent<CameraMovement>();
 
-            GameObject sounds = new GameObject("Sounds");
-            sounds.AddComponent<AudioSource>();
-            Sounds player = sounds.AddComponent<Sounds>();
-            player.clips = "intro hamlesecme hamleduyurma move melee ranged rest hit".Split(' ').Select(n => new AudioClip { name = n }).ToArray();
-            player.music = new AudioClip { name = "music" };
+            GameObject audio = new GameObject("Sounds");
+            audio.AddComponent<AudioSource>();
+            Sounds sounds = audio.AddComponent<Sounds>();
+            sounds.clips = "intro hamlesecme hamleduyurma move melee ranged rest hit".Split(' ').Select(n => new AudioClip { name = n }).ToArray();
+            sounds.music = new AudioClip { name = "music" };
 
             new GameObject("GridGenerator").AddComponent<GridGenerator>();
 
