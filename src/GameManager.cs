@@ -185,7 +185,10 @@ public class GameManager : Photon.PunBehaviour
         {
             remainingTime = 0;
             isLeaderChoosingActionType = false;
-            photonView.RPC("ReceiveSelectedTile", PhotonTargets.MasterClient, LocalPlayer.photonView.viewID, Vector3.one * 10000); //just so somethings gets sent and count is equal
+            if (LocalPlayer.hitPoint > 0)
+            {
+                photonView.RPC("ReceiveSelectedTile", PhotonTargets.MasterClient, LocalPlayer.photonView.viewID, Vector3.one * 10000); //just so somethings gets sent and count is equal
+            }
         }
     }
 
@@ -211,14 +214,15 @@ public class GameManager : Photon.PunBehaviour
                 Execute(pair.Key, pair.Value, currentAction, ref proNoobs);
             }
 
-            StartCoroutine(VisualizeCoroutine(playerSelectedTileDict, currentAction, proNoobs));
+            StartCoroutine(VisualizeCoroutine(new Dictionary<int, Vector3>(playerSelectedTileDict), currentAction, proNoobs));
             StartCoroutine(EndTurnCoroutine());
+            playerSelectedTileDict.Clear();
         }
     }
 
     private System.Collections.IEnumerator VisualizeCoroutine(Dictionary<int, Vector3> dict, string action, Dictionary<int, int> proNoobs)
     {
-        foreach (var pair in playerSelectedTileDict)
+        foreach (var pair in dict)
         {
             photonView.RPC("Visualize", PhotonTargets.All, pair.Key, pair.Value, action);
 
@@ -241,8 +245,6 @@ public class GameManager : Photon.PunBehaviour
                 yield return new WaitForSeconds(2);
             }
         }
-
-        playerSelectedTileDict.Clear();
     }
 
     private System.Collections.IEnumerator EndTurnCoroutine()
@@ -299,7 +301,7 @@ public class GameManager : Photon.PunBehaviour
         }
         else if (action == "Rest")
         {
-            foreach (var p in players)
+            foreach (var p in players.Where(q => q.photonView.viewID == playerViewId))
             {
                 p.hitPoint += p.skills.increases[2];
                 if (p.hitPoint > p.maxHitPoint)

@@ -162,6 +162,10 @@ public class GameTests
         Assert.True(PlayerOf(2, 2).hitPoint <= 0);
         Assert.Contains("You're leader, decide on action", Run("3 look"));
         Assert.Contains("Player 3 is deciding on action", Run("1 look"));
+
+        Run("3 press Rest", "wait 8", "1 look", "1 press Block", "1 look", "1 press Done", "3 press Done", "wait 8");
+        Assert.Equal(-5, PlayerOf(1, 2).hitPoint);
+        Assert.Contains("You're leader, decide on action", Run("3 look"));
     }
 
     [Fact]
@@ -197,8 +201,23 @@ public class GameTests
         Assert.Equal(16, PlayerOf(2, 2).hitPoint);
 
         Run("1 look", "1 press Rest", "wait 8");
+        Assert.Equal(19, PlayerOf(1, 2).hitPoint);
+        Assert.Equal(19, PlayerOf(2, 2).hitPoint);
+
+        Run("2 look", "2 press Rest", "wait 8");
         Assert.Equal(20, PlayerOf(1, 2).hitPoint);
         Assert.Equal(20, PlayerOf(2, 2).hitPoint);
+    }
+
+    [Fact]
+    public void TheNextTurnIsKeptWhileALongTurnIsStillShown()
+    {
+        Start(4, Enumerable.Range(1, 4).SelectMany(c => Ready(c, 4, 4, 4, 4, 5)).ToArray());
+        Run("1 look", "1 press MeleeAttack", "1 tile -1.73 -6", "2 tile -3.46 -6", "3 tile -3.46 -6", "4 tile -1.73 -6");
+        Run("1 press Done", "2 press Done", "3 press Done", "4 press Done", "wait 8");
+
+        Run("2 look", "2 press Block", "1 look", "1 press Done", "2 press Done", "3 press Done", "4 press Done", "wait 8");
+        Assert.Contains("You're leader, decide on action", Run("3 look"));
     }
 
     [Fact]
