@@ -208,25 +208,25 @@ public class GameManager : Photon.PunBehaviour
 
         if (playerSelectedTileDict.Count == alivePlayerCount)
         {
-            Dictionary<int, int> proNoobs = new Dictionary<int, int>();
+            Dictionary<int, int> attackerTargets = new Dictionary<int, int>();
             foreach (var pair in playerSelectedTileDict)
             {
-                Execute(pair.Key, pair.Value, currentAction, ref proNoobs);
+                Execute(pair.Key, pair.Value, currentAction, ref attackerTargets);
             }
 
-            StartCoroutine(VisualizeCoroutine(new Dictionary<int, Vector3>(playerSelectedTileDict), currentAction, proNoobs));
+            StartCoroutine(VisualizeCoroutine(new Dictionary<int, Vector3>(playerSelectedTileDict), currentAction, attackerTargets));
             StartCoroutine(EndTurnCoroutine());
             playerSelectedTileDict.Clear();
         }
     }
 
-    private System.Collections.IEnumerator VisualizeCoroutine(Dictionary<int, Vector3> dict, string action, Dictionary<int, int> proNoobs)
+    private System.Collections.IEnumerator VisualizeCoroutine(Dictionary<int, Vector3> dict, string action, Dictionary<int, int> attackerTargets)
     {
         foreach (var pair in dict)
         {
             photonView.RPC("Visualize", PhotonTargets.All, pair.Key, pair.Value, action);
 
-            if (proNoobs.ContainsKey(pair.Key))
+            if (attackerTargets.ContainsKey(pair.Key))
             {
                 if (action == "RangedAttack")
                 {
@@ -237,7 +237,7 @@ public class GameManager : Photon.PunBehaviour
                     yield return new WaitForSeconds(.3f);
                 }
 
-                photonView.RPC("HurtVisualize", PhotonTargets.All, pair.Key, proNoobs[pair.Key]);
+                photonView.RPC("HurtVisualize", PhotonTargets.All, pair.Key, attackerTargets[pair.Key]);
             }
 
             if (action != "Rest")
@@ -253,7 +253,7 @@ public class GameManager : Photon.PunBehaviour
         SelectAndBroadcastLeader();
     }
 
-    private void Execute(int playerViewId, Vector3 tilePos, string action, ref Dictionary<int, int> proNoobs)
+    private void Execute(int playerViewId, Vector3 tilePos, string action, ref Dictionary<int, int> attackerTargets)
     {
         Grid gridGO = gridGenerator.GetGridWithPosition(tilePos);
 
@@ -273,26 +273,26 @@ public class GameManager : Photon.PunBehaviour
         }
         else if (action == "MeleeAttack")
         {
-            Player pro = PhotonView.Find(playerViewId).GetComponent<Player>();
+            Player attacker = PhotonView.Find(playerViewId).GetComponent<Player>();
 
             if (gridGO != null)
             {
-                Player noob = gridGO.player;
+                Player target = gridGO.player;
 
-                noob.hitPoint -= pro.skills.increases[0];
+                target.hitPoint -= attacker.skills.increases[0];
 
-                proNoobs.Add(playerViewId, noob.photonView.viewID);
+                attackerTargets.Add(playerViewId, target.photonView.viewID);
             }
         }
         else if (action == "RangedAttack")
         {
-            Player noob = PhotonView.Find(playerViewId).GetComponent<Player>();
+            Player attacker = PhotonView.Find(playerViewId).GetComponent<Player>();
             if (gridGO != null)
             {
-                Player pro = gridGenerator.GetGridWithPosition(tilePos).player;
-                pro.hitPoint -= noob.rangedDmg;
+                Player target = gridGenerator.GetGridWithPosition(tilePos).player;
+                target.hitPoint -= attacker.rangedDmg;
 
-                proNoobs.Add(playerViewId, pro.photonView.viewID);
+                attackerTargets.Add(playerViewId, target.photonView.viewID);
             }
         }
         else if (action == "Block")
@@ -349,14 +349,14 @@ public class GameManager : Photon.PunBehaviour
     }
 
     [RPC]
-    public void HurtVisualize(int proViewId, int noobViewId)
+    public void HurtVisualize(int attackerViewId, int targetViewId)
     {
         sounds.Play("hit");
 
-        Player noob = PhotonView.Find(noobViewId).GetComponent<Player>();
-        Player pro = PhotonView.Find(proViewId).GetComponent<Player>();
+        Player target = PhotonView.Find(targetViewId).GetComponent<Player>();
+        Player attacker = PhotonView.Find(attackerViewId).GetComponent<Player>();
 
-        noob.Hurt(pro.transform.position);
+        target.Hurt(attacker.transform.position);
     }
 
     [RPC]
