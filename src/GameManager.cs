@@ -465,14 +465,14 @@ public class GameManager : Photon.PunBehaviour
         float height = (float)Screen.height;
         float width = (float)Screen.width;
 
-        float stuff = 3 * height / 5;
+        float rowY = 3 * height / 5;
         for (int i = 0; i < 5; i++)
         {
             skillRectangles[i].x = width / 30;
             skillRectangles[i].width = width / 30;
-            skillRectangles[i].y = stuff;
+            skillRectangles[i].y = rowY;
             skillRectangles[i].height = height / 27;
-            stuff += height / 18;
+            rowY += height / 18;
 
         }
         for (int i = 0; i < 5; i++)
@@ -616,45 +616,45 @@ public class GameManager : Photon.PunBehaviour
             GUI.TextArea(new Rect(4 * width / 12, height / 8, (width / 3), height / 15), "Waiting for other players...");
         }
 
-        float stuff = height / 4;
+        float rowY = height / 4;
         for (int i = 0; i < 5; i++)
         {
             decrementRectangles[i].x = 23 * width / 60;
             decrementRectangles[i].width = width / 17;
-            decrementRectangles[i].y = stuff;
+            decrementRectangles[i].y = rowY;
             decrementRectangles[i].height = 2 * height / 27;
-            stuff += height / 9;
+            rowY += height / 9;
 
         }
 
-        stuff = height / 4;
+        rowY = height / 4;
         for (int i = 0; i < 5; i++)
         {
             texturedRectangles[i].x = 29 * width / 60;
             texturedRectangles[i].width = width / 17;
-            texturedRectangles[i].y = stuff;
+            texturedRectangles[i].y = rowY;
             texturedRectangles[i].height = 2 * height / 27;
-            stuff += height / 9;
+            rowY += height / 9;
 
         }
-        stuff = height / 4;
+        rowY = height / 4;
         for (int i = 0; i < 5; i++)
         {
             incrementRectangles[i].x = 35 * width / 60;
             incrementRectangles[i].width = width / 17;
-            incrementRectangles[i].y = stuff;
+            incrementRectangles[i].y = rowY;
             incrementRectangles[i].height = 2 * height / 27;
-            stuff += height / 9;
+            rowY += height / 9;
         }
 
-        stuff = height / 4;
+        rowY = height / 4;
         for (int i = 0; i < 5; i++)
         {
             textRectangles[i].x = 42 * width / 60;
             textRectangles[i].width = 18 * width / 60;
-            textRectangles[i].y = stuff;
+            textRectangles[i].y = rowY;
             textRectangles[i].height = 2 * height / 27;
-            stuff += height / 9;
+            rowY += height / 9;
         }
 
         for (int i = 0; i < 5; i++)
@@ -724,16 +724,16 @@ public class GameManager : Photon.PunBehaviour
             charSelectButtonRectangles[i].height = Screen.height / 10f;
         }
 
-        float stuff = (float)Screen.width / 15;
-        float suchText = (float)Screen.height / 5;
-        float such = (float)3 * Screen.height / 4;
+        float columnX = (float)Screen.width / 15;
+        float textureY = (float)Screen.height / 5;
+        float buttonY = (float)3 * Screen.height / 4;
         for (int i = 0; i < 4; i++)
         {
-            charTextureRectangles[i].x = stuff;
-            charTextureRectangles[i].y = suchText;
-            charSelectButtonRectangles[i].x = stuff;
-            charSelectButtonRectangles[i].y = such;
-            stuff += 7f * Screen.width / 30f;
+            charTextureRectangles[i].x = columnX;
+            charTextureRectangles[i].y = textureY;
+            charSelectButtonRectangles[i].x = columnX;
+            charSelectButtonRectangles[i].y = buttonY;
+            columnX += 7f * Screen.width / 30f;
 
         }
 
