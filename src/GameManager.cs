@@ -18,7 +18,7 @@ public class GameManager : Photon.PunBehaviour
 
     private bool isChoosingTile;
     private GridGenerator gridGenerator;
-    private Grid selectedGridGO;
+    private Grid selectedGrid;
 
     public Texture2D characterAndSkillSelectionTexture;
     public Texture2D characterAndSkillSelectionBackground;
@@ -67,13 +67,13 @@ public class GameManager : Photon.PunBehaviour
     [RPC]
     public void OnNewPlayerInstantiated(PhotonMessageInfo info)
     {
-        Grid gridPos = gridGenerator.SpawnGrid;
+        Grid spawnGrid = gridGenerator.SpawnGrid;
         Player newPlayer = FindObjectsOfType<Player>().ToList().Find(p => p.photonView.owner == info.sender);
-        gridPos.player = newPlayer;
+        spawnGrid.player = newPlayer;
 
-        photonView.RPC("ReceiveSpawnPoint", info.sender, gridPos.position);
+        photonView.RPC("ReceiveSpawnPoint", info.sender, spawnGrid.position);
 
-        photonView.RPC("SetGridPlayer", PhotonTargets.All, gridPos.position, newPlayer.photonView.viewID);
+        photonView.RPC("SetGridPlayer", PhotonTargets.All, spawnGrid.position, newPlayer.photonView.viewID);
 
         players = FindObjectsOfType<Player>().ToList();
     }
@@ -255,17 +255,17 @@ public class GameManager : Photon.PunBehaviour
 
     private void Execute(int playerViewId, Vector3 tilePos, string action, ref Dictionary<int, int> attackerTargets)
     {
-        Grid gridGO = gridGenerator.GetGridWithPosition(tilePos);
+        Grid grid = gridGenerator.GetGridWithPosition(tilePos);
 
         if (action == "Move")
         {
             Player currPlayer = PhotonView.Find(playerViewId).GetComponent<Player>();
 
-            if (gridGO != null)
+            if (grid != null)
             {
                 gridGenerator.GetGridWithPosition(currPlayer.transform.position).player = null;
 
-                gridGO.player = currPlayer;
+                grid.player = currPlayer;
 
                 photonView.RPC("SetGridPlayer", PhotonTargets.All, currPlayer.transform.position, null);
                 photonView.RPC("SetGridPlayer", PhotonTargets.All, tilePos, currPlayer.photonView.viewID);
@@ -275,9 +275,9 @@ public class GameManager : Photon.PunBehaviour
         {
             Player attacker = PhotonView.Find(playerViewId).GetComponent<Player>();
 
-            if (gridGO != null)
+            if (grid != null)
             {
-                Player target = gridGO.player;
+                Player target = grid.player;
 
                 target.hitPoint -= attacker.skills.increases[0];
 
@@ -287,7 +287,7 @@ public class GameManager : Photon.PunBehaviour
         else if (action == "RangedAttack")
         {
             Player attacker = PhotonView.Find(playerViewId).GetComponent<Player>();
-            if (gridGO != null)
+            if (grid != null)
             {
                 Player target = gridGenerator.GetGridWithPosition(tilePos).player;
                 target.hitPoint -= attacker.rangedDmg;
@@ -378,17 +378,17 @@ public class GameManager : Photon.PunBehaviour
         gridGenerator.UnHighlightAll();
         if (isChoosingTile)
         {
-            if (selectedGridGO != null)
+            if (selectedGrid != null)
             {
-                Grid playerselected = selectedGridGO;
+                Grid playerselected = selectedGrid;
                 gridGenerator.MarkAsSelection(playerselected);
             }
 
             Vector3 pos = LocalPlayer.gameObject.transform.position;
             pos.y = 0;
 
-            Grid currentPlayerGridGO = gridGenerator.GetGridWithPosition(pos);
-            if (currentPlayerGridGO == null)
+            Grid currentPlayerGrid = gridGenerator.GetGridWithPosition(pos);
+            if (currentPlayerGrid == null)
             {
                 Debug.Log("Player current grid is null. Position: " + pos);
             }
@@ -415,22 +415,22 @@ public class GameManager : Photon.PunBehaviour
                 movementRadius = 1;
             }
 
-            gridGenerator.HighlightNeighbours(currentPlayerGridGO, 0, movementRadius, new Color(255, 0, 255), onlyIfUnoccupied);
+            gridGenerator.HighlightNeighbours(currentPlayerGrid, 0, movementRadius, new Color(255, 0, 255), onlyIfUnoccupied);
 
             Debug.DrawLine(Camera.main.ScreenPointToRay(Input.mousePosition).origin, Camera.main.ScreenPointToRay(Input.mousePosition).direction * 10);
 
             RaycastHit hit;
             if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
             {
-                Grid mousedOverGO = gridGenerator.GetGridWithPosition(hit.transform.position);
-                if (mousedOverGO != null && gridGenerator.GetDistanceBetweenGrids(currentPlayerGridGO, mousedOverGO) < movementRadius)
+                Grid mousedOverGrid = gridGenerator.GetGridWithPosition(hit.transform.position);
+                if (mousedOverGrid != null && gridGenerator.GetDistanceBetweenGrids(currentPlayerGrid, mousedOverGrid) < movementRadius)
                 {
-                    if (!onlyIfUnoccupied || mousedOverGO.player != null)
+                    if (!onlyIfUnoccupied || mousedOverGrid.player != null)
                     {
-                        gridGenerator.MarkAsMouseHover(mousedOverGO);
+                        gridGenerator.MarkAsMouseHover(mousedOverGrid);
                         if (Input.GetMouseButtonDown(0))
                         {
-                            selectedGridGO = mousedOverGO;
+                            selectedGrid = mousedOverGrid;
                         }
 
                         return;
@@ -524,9 +524,9 @@ public class GameManager : Photon.PunBehaviour
             {
                 Vector3 pos;
 
-                if (selectedGridGO != null)
+                if (selectedGrid != null)
                 {
-                    pos = selectedGridGO.gameObject.transform.position;
+                    pos = selectedGrid.gameObject.transform.position;
                 }
                 else
                 {
@@ -535,7 +535,7 @@ public class GameManager : Photon.PunBehaviour
 
                 photonView.RPC("ReceiveSelectedTile", PhotonTargets.MasterClient, LocalPlayer.photonView.viewID, pos);
                 isChoosingTile = false;
-                selectedGridGO = null;
+                selectedGrid = null;
             }
         }
     }
