@@ -51,7 +51,7 @@ public class GameManager : Photon.PunBehaviour
 
     public override void OnJoinedRoom()
     {
-        GameObject p = PhotonNetwork.Instantiate("Prefabs/Player", Vector3.up * 1.4f, Quaternion.Euler(0, 30, 0), 0);
+        PhotonNetwork.Instantiate("Prefabs/Player", Vector3.up * 1.4f, Quaternion.Euler(0, 30, 0), 0);
 
         photonView.RPC("OnNewPlayerInstantiated", PhotonTargets.MasterClient);
 
@@ -380,8 +380,7 @@ public class GameManager : Photon.PunBehaviour
         {
             if (selectedGrid != null)
             {
-                Grid playerselected = selectedGrid;
-                gridGenerator.MarkAsSelection(playerselected);
+                gridGenerator.MarkAsSelection(selectedGrid);
             }
 
             Vector3 pos = LocalPlayer.gameObject.transform.position;
@@ -462,8 +461,8 @@ public class GameManager : Photon.PunBehaviour
         skillsText[4] = LocalPlayer.skills.skills[4] + "  Movement";
 
         Rect[] skillRectangles = new Rect[5];
-        float height = (float)Screen.height;
-        float width = (float)Screen.width;
+        float height = Screen.height;
+        float width = Screen.width;
 
         float rowY = 3 * height / 5;
         for (int i = 0; i < 5; i++)
