@@ -289,7 +289,7 @@ public class GameManager : Photon.PunBehaviour
             Player attacker = PhotonView.Find(playerViewId).GetComponent<Player>();
             if (grid != null)
             {
-                Player target = gridGenerator.GetGridWithPosition(tilePos).player;
+                Player target = grid.player;
                 target.hitPoint -= attacker.rangedDmg;
 
                 attackerTargets.Add(playerViewId, target.photonView.viewID);
